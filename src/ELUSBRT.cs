@@ -2252,7 +2252,7 @@ namespace ELUSBRT
         /// </summary>
         private void AppendMetaDataSection(bool flag)
         {
-            string[] strInfo = { "[MetaData]", "Started = xx/xx/xx xx:xx:xx", "Duration = xxx:xx:xx", "Maximum Temperature = xxx.x", "Minimum Temperature = xxx.x", "Average Temperature = xxx.xx", "Maximum Humidity = xx", "Minimum Humidity = xx", "Average Humidity = xx.x", "[/End MetaData]" };
+            string[] strInfo = { "[MetaData]", "Started = xx/xx/xxxx xx:xx:xx", "Duration = xxx:xx:xx", "Maximum Temperature = xxx.x", "Minimum Temperature = xxx.x", "Average Temperature = xxx.xx", "Maximum Humidity = xx", "Minimum Humidity = xx", "Average Humidity = xx.x", "[/End MetaData]" };
             string strColoumnNames = GetStringColumnName();
 
             if (flag)

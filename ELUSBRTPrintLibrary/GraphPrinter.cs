@@ -1,0 +1,64 @@
+using System;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Globalization;
+using System.Windows.Forms;
+using ELUSBRTGraphControl;
+
+namespace ELUSBRTPrintLibrary
+{
+    /// <summary>
+    /// Prints, or shows the print preview of, a graph on one page: title, time and graph.
+    /// </summary>
+    public class GraphPrinter
+    {
+        private readonly GraphControl m_graph;
+        private readonly string m_strTitle;
+
+        public GraphPrinter(GraphControl graph, string title)
+        {
+            m_graph = graph;
+            m_strTitle = title;
+        }
+
+        public void Print()
+        {
+            using (PrintDocument document = CreateDocument())
+            {
+                document.Print();
+            }
+        }
+
+        public void PrintPreview(IWin32Window owner)
+        {
+            using (PrintDocument document = CreateDocument())
+            using (PrintPreviewDialog dialog = new PrintPreviewDialog())
+            {
+                dialog.Document = document;
+                dialog.ShowDialog(owner);
+            }
+        }
+
+        private PrintDocument CreateDocument()
+        {
+            PrintDocument document = new PrintDocument();
+            document.DocumentName = m_strTitle;
+            document.DefaultPageSettings.Landscape = true;
+            document.PrintPage += new PrintPageEventHandler(Document_PrintPage);
+            return document;
+        }
+
+        private void Document_PrintPage(object sender, PrintPageEventArgs e)
+        {
+            Rectangle bounds = e.MarginBounds;
+            using (Font titleFont = new Font(FontFamily.GenericSansSerif, 16f, FontStyle.Bold))
+            using (Font font = new Font(FontFamily.GenericSansSerif, 10f))
+            {
+                e.Graphics.DrawString(m_strTitle, titleFont, Brushes.Black, bounds.Left, bounds.Top);
+                e.Graphics.DrawString("Printed " + DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture), font, Brushes.Black, bounds.Left, bounds.Top + 35);
+            }
+            m_graph.Draw(e.Graphics, new Rectangle(bounds.Left, bounds.Top + 70, bounds.Width, bounds.Height - 70));
+            e.HasMorePages = false;
+        }
+    }
+}
