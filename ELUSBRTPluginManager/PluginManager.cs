@@ -81,7 +81,8 @@ namespace ELUSBRTPluginManager
 
         public PluginManager()
         {
-            string strPluginFolder = Path.Combine(Application.StartupPath, "Plugins");
+            // The folder of this library, which sits beside the program.
+            string strPluginFolder = Path.Combine(Path.GetDirectoryName(typeof(PluginManager).Assembly.Location), "Plugins");
             if (!Directory.Exists(strPluginFolder))
                 return;
 

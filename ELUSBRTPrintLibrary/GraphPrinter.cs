@@ -34,6 +34,7 @@ namespace ELUSBRTPrintLibrary
             using (PrintDocument document = CreateDocument())
             using (PrintPreviewDialog dialog = new PrintPreviewDialog())
             {
+                dialog.Text = m_strTitle;
                 dialog.Document = document;
                 dialog.ShowDialog(owner);
             }

@@ -568,7 +568,7 @@ namespace ELUSBRT
                     // archives full sessions there.
                     RegistryKey rk = Registry.CurrentUser;
                     string subkey = "Software\\Lansano Electronics Ltd.\\EL-USB-RT\\Settings";
-                    int i = dlg.FileName.LastIndexOf("\\");
+                    int i = dlg.FileName.LastIndexOf(Path.DirectorySeparatorChar);
                     string strDirPath = "";
 
                     if (i != -1)

@@ -41,6 +41,8 @@ namespace ELUSBRT
         private volatile string m_strCurrentFileName;
         private int m_nGraphDelay = 1;
         private DateTime m_dtLastRollingPoint = DateTime.MinValue;
+        // The unit that the limits on the Settings tab are shown in.
+        private bool m_bSettingsInCelsius = true;
         #endregion
 
         #region Settings
@@ -333,9 +335,10 @@ namespace ELUSBRT
         /// </summary>
         private void Unit_CheckedChanged(object sender, EventArgs e)
         {
-            if (!((RadioButton)sender).Checked)
+            if (radioCelsius.Checked == m_bSettingsInCelsius)
                 return;
-            bool bToFahrenheit = sender == radioFahrenheit;
+            m_bSettingsInCelsius = radioCelsius.Checked;
+            bool bToFahrenheit = !m_bSettingsInCelsius;
             foreach (NumericUpDown num in new NumericUpDown[] { numHighTemperature, numLowTemperature, numHighDewPoint, numLowDewPoint })
             {
                 decimal value = bToFahrenheit ? num.Value * 9 / 5 + 32 : (num.Value - 32) * 5 / 9;
