@@ -1,7 +1,8 @@
 /* Stand-in for ELUSBRTExportToExcel.dll, which drew the chart of a data file in the spreadsheet
    program. GenerateChart writes "<file>_chart.csv": time, temperature (in degrees F when asked),
    humidity and dew point, one row per data row of the file. The header is skipped up to the
-   first row of 11 comma-separated fields, which names the columns. */
+   first row of 11 comma-separated fields, which names the columns. The program's Windows paths
+   are read with '/' for each backslash, as MONO_IOMAP does for the managed code. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -17,16 +18,20 @@ void GenerateChart(const char *fileName, int fahrenheit)
     char line[1024], *fields[11], *p;
     int count, header = 0;
     const char *unit = fahrenheit ? "F" : "C";
-    size_t len = strlen(fileName);
-    char *chartName = malloc(len + 11);
-    FILE *in = fopen(fileName, "r"), *out;
+    char *chartName = malloc(strlen(fileName) + 11);
+    FILE *in, *out;
 
-    if (in == NULL || chartName == NULL) {
+    if (chartName == NULL)
+        return;
+    strcpy(chartName, fileName);
+    for (p = chartName; *p != '\0'; p++)
+        if (*p == '\\') *p = '/';
+    in = fopen(chartName, "r");
+    if (in == NULL) {
         free(chartName);
-        if (in != NULL) fclose(in);
         return;
     }
-    sprintf(chartName, "%s_chart.csv", fileName);
+    strcat(chartName, "_chart.csv");
     out = fopen(chartName, "w");
     free(chartName);
     if (out == NULL) {
