@@ -44,7 +44,6 @@ namespace ELUSBRTPrintLibrary
         {
             PrintDocument document = new PrintDocument();
             document.DocumentName = m_strTitle;
-            document.DefaultPageSettings.Landscape = true;
             document.PrintPage += new PrintPageEventHandler(Document_PrintPage);
             return document;
         }
@@ -58,7 +57,7 @@ namespace ELUSBRTPrintLibrary
                 e.Graphics.DrawString(m_strTitle, titleFont, Brushes.Black, bounds.Left, bounds.Top);
                 e.Graphics.DrawString("Printed " + DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture), font, Brushes.Black, bounds.Left, bounds.Top + 35);
             }
-            m_graph.Draw(e.Graphics, new Rectangle(bounds.Left, bounds.Top + 70, bounds.Width, bounds.Height - 70));
+            m_graph.Draw(e.Graphics, new Rectangle(bounds.Left, bounds.Top + 70, bounds.Width, Math.Min(bounds.Height - 70, bounds.Width * 3 / 4)));
             e.HasMorePages = false;
         }
     }
