@@ -27,12 +27,21 @@ namespace ELUSBRTEmailPlugin
             get { return "{525FE74B-5172-4788-ADAA-EEE8FFD8A30D}"; }
         }
 
+        /// <summary>
+        /// A new device session starts with no alarm running.
+        /// </summary>
         public void DeviceConnected()
         {
+            lock (m_objLock)
+                m_strLastAlarmKind = null;
         }
 
+        /// <summary>
+        /// Unplugging ends the running alarm.
+        /// </summary>
         public void DeviceDisconnected()
         {
+            DeviceConnected();
         }
 
         /// <summary>
