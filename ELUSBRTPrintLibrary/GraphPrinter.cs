@@ -50,14 +50,23 @@ namespace ELUSBRTPrintLibrary
 
         private void Document_PrintPage(object sender, PrintPageEventArgs e)
         {
+            // Mono's printing puts the text of DrawString elsewhere than the lines: the page is
+            // drawn on a bitmap at three times its size, and the bitmap printed into the margins.
             Rectangle bounds = e.MarginBounds;
-            using (Font titleFont = new Font(FontFamily.GenericSansSerif, 16f, FontStyle.Bold))
-            using (Font font = new Font(FontFamily.GenericSansSerif, 10f))
+            using (Bitmap page = new Bitmap(bounds.Width * 3, bounds.Height * 3))
             {
-                e.Graphics.DrawString(m_strTitle, titleFont, Brushes.Black, bounds.Left, bounds.Top);
-                e.Graphics.DrawString("Printed " + DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture), font, Brushes.Black, bounds.Left, bounds.Top + 35);
+                using (Graphics g = Graphics.FromImage(page))
+                using (Font titleFont = new Font(FontFamily.GenericSansSerif, 16f, FontStyle.Bold))
+                using (Font font = new Font(FontFamily.GenericSansSerif, 10f))
+                {
+                    g.Clear(Color.White);
+                    g.ScaleTransform(3f, 3f);
+                    g.DrawString(m_strTitle, titleFont, Brushes.Black, 0, 0);
+                    g.DrawString("Printed " + DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture), font, Brushes.Black, 0, 35);
+                    m_graph.Draw(g, new Rectangle(0, 70, bounds.Width, Math.Min(bounds.Height - 70, bounds.Width * 3 / 4)));
+                }
+                e.Graphics.DrawImage(page, bounds);
             }
-            m_graph.Draw(e.Graphics, new Rectangle(bounds.Left, bounds.Top + 70, bounds.Width, Math.Min(bounds.Height - 70, bounds.Width * 3 / 4)));
             e.HasMorePages = false;
         }
     }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -184,8 +186,26 @@ namespace TrayTests
             }
         }
 
+        /// <summary>
+        /// The box around a page's ink (dark pixels), in fractions of the page.
+        /// </summary>
+        private static RectangleF InkBox(int width, int height, Func<int, int, bool> dark)
+        {
+            int left = width, top = height, right = 0, bottom = 0;
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                    if (dark(x, y))
+                    {
+                        left = Math.Min(left, x);
+                        top = Math.Min(top, y);
+                        right = Math.Max(right, x);
+                        bottom = Math.Max(bottom, y);
+                    }
+            return RectangleF.FromLTRB((float)left / width, (float)top / height, (float)right / width, (float)bottom / height);
+        }
+
         [Fact]
-        public void PrintPutsTheGraphOnAPage()
+        public void PrintPutsThePreviewedPageOnPaper()
         {
             string home = File.ReadAllLines("/etc/passwd").Select(l => l.Split(':')).First(f => f[0] == Environment.UserName)[5];
             string pdfFolder = Path.Combine(home, "PDF");
@@ -193,13 +213,33 @@ namespace TrayTests
             using (ProgramHarness app = new ProgramHarness())
             {
                 app.PlugAndLog("21.5,45");
+                app.Plug("23.0,50");
                 app.Call("graphData_Click", null, EventArgs.Empty);
                 app.Ui(() => app.Graph.printMenuItem.PerformClick());
-                ProgramHarness.WaitFor(() => Directory.Exists(pdfFolder) && new DirectoryInfo(pdfFolder).GetFiles("*.pdf").Any(f => f.LastWriteTime >= start && f.Length > 1000), 60);
+                FileInfo pdf = null;
+                ProgramHarness.WaitFor(() => Directory.Exists(pdfFolder) && (pdf = new DirectoryInfo(pdfFolder).GetFiles("*.pdf").FirstOrDefault(f => f.LastWriteTime >= start && f.Length > 1000)) != null, 60);
+                Thread.Sleep(1000);
+                string pgm = Path.Combine(Path.GetTempPath(), "elusbrt-page-" + Guid.NewGuid());
+                System.Diagnostics.Process.Start("pdftoppm", "-r 30 -gray -singlefile \"" + pdf.FullName + "\" " + pgm).WaitForExit();
+                byte[] data = File.ReadAllBytes(pgm + ".pgm");
+                string[] header = System.Text.Encoding.ASCII.GetString(data, 0, 20).Split(new[] { ' ', '\n' }, 5);
+                int width = int.Parse(header[1]), height = int.Parse(header[2]), offset = data.Length - width * height;
+                RectangleF printed = InkBox(width, height, (x, y) => data[offset + y * width + x] < 160);
 
                 app.Post(() => app.Graph.printPreviewMenuItem.PerformClick());
                 Form preview = app.WaitForForm("EL-USB-RT Simple View");
+                RectangleF previewed = app.Ui(() =>
+                {
+                    PrintDocument document = ((PrintPreviewDialog)preview).Document;
+                    PreviewPrintController controller = new PreviewPrintController();
+                    document.PrintController = controller;
+                    document.Print();
+                    using (Bitmap page = new Bitmap(controller.GetPreviewPageInfo()[0].Image, width, height))
+                        return InkBox(width, height, (x, y) => page.GetPixel(x, y).GetBrightness() < 0.63f);
+                });
                 app.Ui(() => preview.Close());
+                foreach (float[] edge in new[] { new[] { printed.Left, previewed.Left }, new[] { printed.Top, previewed.Top }, new[] { printed.Right, previewed.Right }, new[] { printed.Bottom, previewed.Bottom } })
+                    Assert.InRange(edge[0], edge[1] - 0.02f, edge[1] + 0.02f);
             }
         }
     }
