@@ -213,7 +213,6 @@ namespace TrayTests
             using (ProgramHarness app = new ProgramHarness())
             {
                 app.PlugAndLog("21.5,45");
-                app.Plug("23.0,50");
                 app.Call("graphData_Click", null, EventArgs.Empty);
                 app.Ui(() => app.Graph.printMenuItem.PerformClick());
                 FileInfo pdf = null;
