@@ -1172,9 +1172,9 @@ namespace ELUSBRT
                     if (fileStreamCurrentData != null)
                         fileStreamCurrentData.Close();
 
-                    // The copy name has no folder, so File.Copy resolves it against the process's
-                    // current directory.
-                    string strFileName = "EL-USB-RT_" +
+                    // The copy goes beside the session file.
+                    string strFileName = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) +
+                        "\\EL-USB-RT\\EL-USB-RT_" +
                         m_dtDataTime.ToString("MM_dd_yyyy_HH_mm_ss", CultureInfo.GetCultureInfo("en-us")) + ".txt";
 
                     File.Copy(m_strDataFileName, strFileName);
@@ -1531,7 +1531,7 @@ namespace ELUSBRT
                                 m_sWriterDailyActivityLog.WriteLine(
                                     ++m_iSerialNoDailyActivityLog + ","
                                     + prev.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")) + ","
-                                    + m_dbPreviousTemperature + ","
+                                    + m_dbPreviousTemperature.ToString(CultureInfo.GetCultureInfo("en-us")) + ","
                                     + strWriteDataInDailyActivityLog[3] + ","
                                     + strWriteDataInDailyActivityLog[4] + ","
                                     + m_bytePreviousHumidity + ","
@@ -1557,7 +1557,7 @@ namespace ELUSBRT
                                 m_sWriterDailyActivityLog.WriteLine(
                                     ++m_iSerialNoDailyActivityLog + ","
                                     + System.DateTime.Today.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")) + ","
-                                    + m_dbPreviousTemperature + ","
+                                    + m_dbPreviousTemperature.ToString(CultureInfo.GetCultureInfo("en-us")) + ","
                                     + strWriteDataInDailyActivityLog[3] + ","
                                     + strWriteDataInDailyActivityLog[4] + ","
                                     + m_bytePreviousHumidity + ","
@@ -1816,15 +1816,15 @@ namespace ELUSBRT
                 else
                     w.WriteLine("Duration = " + strInfo[1].Trim());
                 // Non-negative temperatures get an explicit "+", as in "+25.0".
-                if (Convert.ToDouble(strInfo[2]) >= 0)
+                if (Convert.ToDouble(strInfo[2], CultureInfo.GetCultureInfo("en-us")) >= 0)
                     w.WriteLine("Maximum Temperature = " + "+" + strInfo[2]);
                 else
                     w.WriteLine("Maximum Temperature = " + strInfo[2]);
-                if (Convert.ToDouble(strInfo[3]) >= 0)
+                if (Convert.ToDouble(strInfo[3], CultureInfo.GetCultureInfo("en-us")) >= 0)
                     w.WriteLine("Minimum Temperature = " + "+" + strInfo[3]);
                 else
                     w.WriteLine("Minimum Temperature = " + strInfo[3]);
-                if (Convert.ToDouble(strInfo[4]) >= 0)
+                if (Convert.ToDouble(strInfo[4], CultureInfo.GetCultureInfo("en-us")) >= 0)
                     w.WriteLine("Average Temperature = " + "+" + strInfo[4]);
                 else
                     w.WriteLine("Average Temperature = " + strInfo[4]);
@@ -1876,7 +1876,7 @@ namespace ELUSBRT
                         {
                             metaDataSplitted = new string[2];
                             metaDataSplitted = tr.ReadLine().Split('=');
-                            temp = 1.8 * Convert.ToDouble(metaDataSplitted[1]) + 32;
+                            temp = 1.8 * Convert.ToDouble(metaDataSplitted[1], CultureInfo.GetCultureInfo("en-us")) + 32;
                             metaData += metaDataSplitted[0] + "= " + temp.ToString("00.0") + "°F" + "\n";
                         }
                         else
@@ -2088,7 +2088,7 @@ namespace ELUSBRT
                     strAutologFileName = 
                         strAutoLogfilePath + 
                         "EL-USB-RTDailyActivityLogFile_" + 
-                        DateTime.Now.Date.AddDays(-1.0).ToString("dd MMM yy") + ".txt";
+                        DateTime.Now.Date.AddDays(-1.0).ToString("dd MMM yy", CultureInfo.GetCultureInfo("en-us")) + ".txt";
 
                     // If the log exists, its writer is closed so the header can be rewritten, and
                     // then the file is sent.
@@ -2126,8 +2126,8 @@ namespace ELUSBRT
                             fileStreamCsv.Seek(0, SeekOrigin.End);
                             writerCSV.WriteLine(
                                     m_nSerialNo + 1 + ","
-                                    + prev.ToString("MM/dd/yyyy HH:mm:ss") + ","
-                                    + m_dbPreviousTemperature + ","
+                                    + prev.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")) + ","
+                                    + m_dbPreviousTemperature.ToString(CultureInfo.GetCultureInfo("en-us")) + ","
                                     + strWriteDataInDailyActivityLog[3] + ","
                                     + strWriteDataInDailyActivityLog[4] + ","
                                     + m_bytePreviousHumidity + ","
@@ -2151,7 +2151,7 @@ namespace ELUSBRT
                 }
                 else
                 {
-                    strAutologFileName = strAutoLogfilePath + "EL-USB-RTDailyActivityLogFile_" + DateTime.Now.Date.ToString("dd MMM yy") + ".txt";
+                    strAutologFileName = strAutoLogfilePath + "EL-USB-RTDailyActivityLogFile_" + DateTime.Now.Date.ToString("dd MMM yy", CultureInfo.GetCultureInfo("en-us")) + ".txt";
                     if (File.Exists(strAutologFileName))
                     {
                         if (m_sWriterDailyActivityLog != null)
@@ -2199,7 +2199,7 @@ namespace ELUSBRT
                 string strAutologFileName = 
                     strAutoLogfilePath + 
                     "EL-USB-RTDailyActivityLogFile_" + 
-                    DateTime.Now.Date.ToString("dd MMM yy") + ".txt";
+                    DateTime.Now.Date.ToString("dd MMM yy", CultureInfo.GetCultureInfo("en-us")) + ".txt";
                        
                 // FileMode.Create truncates today's file if it already exists.
                 m_fStreamDailyActivityLog = new FileStream(strAutologFileName, FileMode.Create, FileAccess.ReadWrite);

@@ -189,30 +189,41 @@ namespace TrayTests
             }
         }
 
-        [Fact]
-        public void DailyActivityLogIsMailedWhenTheDateChanges()
+        [Theory]
+        [InlineData("en-US")]
+        [InlineData("de-DE")]
+        public void DailyActivityLogIsMailedWhenTheDateChanges(string culture)
         {
-            using (SmtpServer smtp = new SmtpServer())
-            using (ProgramHarness app = new ProgramHarness())
+            // The program's threads take the culture.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.GetCultureInfo(culture);
+            try
             {
-                EnableEmail(smtp.Port);
-                app.Graph.CheckDailyActivityLog = true;
-                app.PlugAndLog("21.5,45");
-                // The last reading was yesterday: the next row crosses midnight.
-                ProgramHarness.Set(app.Tray, "m_dtPrevoiusDateTime", DateTime.Now.AddDays(-1));
-                File.AppendAllText(app.DeviceFile, "22.5,47\n");
-                ProgramHarness.WaitFor(() => smtp.Received.Length == 1);
+                using (SmtpServer smtp = new SmtpServer())
+                using (ProgramHarness app = new ProgramHarness())
+                {
+                    EnableEmail(smtp.Port);
+                    app.Graph.CheckDailyActivityLog = true;
+                    app.PlugAndLog("21.5,45");
+                    // The last reading was yesterday: the next row crosses midnight.
+                    ProgramHarness.Set(app.Tray, "m_dtPrevoiusDateTime", DateTime.Now.AddDays(-1));
+                    File.AppendAllText(app.DeviceFile, "22.5,47\n");
+                    ProgramHarness.WaitFor(() => smtp.Received.Length == 1);
 
-                string yesterday = "EL-USB-RTDailyActivityLogFile_" + DateTime.Now.AddDays(-1).ToString("dd MMM yy", CultureInfo.GetCultureInfo("en-us")) + ".txt";
-                string mail = smtp.Received[0];
-                Assert.Contains("Subject: TempElertUSB daily activity log", mail);
-                Assert.Contains(yesterday, mail);
-                string[] log = File.ReadAllLines(Path.Combine(ProgramHarness.AppData, yesterday));
-                Assert.Equal("Maximum Temperature = +21.5", log[3]);
-                Assert.Contains(" 23:59:59,21.5,", log.Last());
-                string today = Path.Combine(ProgramHarness.AppData, "EL-USB-RTDailyActivityLogFile_" + DateTime.Now.ToString("dd MMM yy", CultureInfo.GetCultureInfo("en-us")) + ".txt");
-                ProgramHarness.WaitFor(() => File.Exists(today) && ProgramHarness.Lines(today).Any(l => l.Contains(",22.5,")));
-                Assert.Contains(" 00:00:00,21.5,", ProgramHarness.Lines(today)[11]);
+                    string yesterday = "EL-USB-RTDailyActivityLogFile_" + DateTime.Now.AddDays(-1).ToString("dd MMM yy", CultureInfo.GetCultureInfo("en-us")) + ".txt";
+                    string mail = smtp.Received[0];
+                    Assert.Contains("Subject: TempElertUSB daily activity log", mail);
+                    Assert.Contains(yesterday, mail);
+                    string[] log = File.ReadAllLines(Path.Combine(ProgramHarness.AppData, yesterday));
+                    Assert.Equal("Maximum Temperature = +21.5", log[3]);
+                    Assert.Contains(" 23:59:59,21.5,", log.Last());
+                    string today = Path.Combine(ProgramHarness.AppData, "EL-USB-RTDailyActivityLogFile_" + DateTime.Now.ToString("dd MMM yy", CultureInfo.GetCultureInfo("en-us")) + ".txt");
+                    ProgramHarness.WaitFor(() => File.Exists(today) && ProgramHarness.Lines(today).Any(l => l.Contains(",22.5,")));
+                    Assert.Contains(" 00:00:00,21.5,", ProgramHarness.Lines(today)[11]);
+                }
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
             }
         }
     }

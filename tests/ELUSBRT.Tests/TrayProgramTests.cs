@@ -165,7 +165,7 @@ namespace TrayTests
         }
 
         [Fact]
-        public void DebugArgumentCopiesEveryReadingAndFileLimitArchivesTheSession()
+        public void DebugArgumentCopiesEveryReadingAndFileLimitOrSevenDaysArchiveTheSession()
         {
             using (ProgramHarness app = new ProgramHarness("Debug", "fileLimit", "5"))
             {
@@ -187,6 +187,24 @@ namespace TrayTests
             using (ProgramHarness app = new ProgramHarness("fileLimit", "many"))
             {
                 Assert.Equal(31999, app.Get("m_iFileLimit"));
+            }
+            // Seven days on, from a current folder where no file can be made.
+            string cwd = Environment.CurrentDirectory;
+            try
+            {
+                Environment.CurrentDirectory = "/proc";
+                using (ProgramHarness app = new ProgramHarness())
+                {
+                    app.PlugAndLog("21.5,45");
+                    ProgramHarness.Set(app.Tray, "m_dtFileTime", DateTime.Now.AddDays(-7));
+                    ProgramHarness.WaitFor(() => Directory.GetFiles(ProgramHarness.AppData, "EL-USB-RT_??_*.txt").Length == 1);
+                    File.AppendAllText(app.DeviceFile, "22.0,45\n");
+                    ProgramHarness.WaitFor(() => ProgramHarness.DataRows(ProgramHarness.SessionFile).Any(r => r.Contains(",22.0,")));
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
             }
         }
 
