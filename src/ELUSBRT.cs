@@ -577,7 +577,8 @@ namespace ELUSBRT
                     }
                     RegistryKey newKey = rk.CreateSubKey(subkey);
 
-                    if (newKey != null)
+                    // A cancelled dialog keeps the suggested name, which has no folder.
+                    if (newKey != null && i != -1)
                     {
                         newKey.SetValue("Saved Directory", strDirPath, RegistryValueKind.String);
                         newKey.Close();
@@ -591,7 +592,7 @@ namespace ELUSBRT
             }
             catch (Exception ex)
             {
-                string strMsg = ex.Message;
+                CustomMessageBox.ShowCustomMessgeBox("Data could not be saved. " + ex.Message, "TempElertUSB", ELUSBRTMessageBox.CustomMessageBox.CustomMessageBoxButtons.Ok);
             }
         }
 
@@ -2009,13 +2010,16 @@ namespace ELUSBRT
                         stopAddition = true;
                     }
                 }
-                tr.Close();
             }
             catch (System.IO.FileNotFoundException )
             {
             }
             catch (System.Exception )
             {
+            }
+            finally
+            {
+                tr.Close();
             }
 
             System.Data.DataView viewFileDateTime = new System.Data.DataView(tableFileOperation);
@@ -2224,6 +2228,7 @@ namespace ELUSBRT
                 {
                     object objMailFlag = newKey.GetValue("Enable Email");
                     object objMailMailId = newKey.GetValue("EmailId");                    
+                    newKey.Close();
                  
                     // Both must hold: "Enable Email" is "1" and an "EmailId" value exists. A
                     // missing "Enable Email" makes ToString throw, and the method returns false.
