@@ -204,16 +204,16 @@ namespace ELUSBRT
                 {
                     m.Result = new IntPtr(1);
 
+                    // The reader thread is stopped before the final row and the close, so it
+                    // cannot write at the same time.
+                    if (ProcessThread != null)
+                        ProcessThread.Abort();
+
                     if (objGraphPage != null && !m_bDeviceRemoved)
                     {
                         m_nSerialNo++;
                         WriteCurrentData(0);
                     }
-
-                    // The reader thread is stopped before the files are closed, so it cannot write
-                    // to them afterwards.
-                    if (ProcessThread != null)
-                        ProcessThread.Abort();
 
                     if (fileCurrentData != null)
                         fileCurrentData.Close();
@@ -781,14 +781,14 @@ namespace ELUSBRT
         {
             try
             {
+                if (ProcessThread != null)
+                    ProcessThread.Abort();
+
                 if (objGraphPage != null && !m_bDeviceRemoved)
                 {
                     m_nSerialNo++;
                     WriteCurrentData(0);
                 }
-
-                if (ProcessThread != null)
-                    ProcessThread.Abort();
 
                 if (fileCurrentData != null)
                     fileCurrentData.Close();
