@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Globalization;
+using System.IO;
 using System.Net.Mail;
 using System.Text;
 using System.Threading;
@@ -115,7 +116,8 @@ namespace ELUSBRTEmailPlugin
         }
 
         /// <summary>
-        /// Sends off the caller's thread, when email is enabled and a recipient is set.
+        /// Sends off the caller's thread, when email is enabled and a recipient is set. The
+        /// attachment is read first, as the caller may recreate the file next.
         /// </summary>
         private static void SendMail(string subject, string body, string attachment)
         {
@@ -132,6 +134,7 @@ namespace ELUSBRTEmailPlugin
                     return;
             }
 
+            byte[] content = attachment != null ? File.ReadAllBytes(attachment) : null;
             ThreadPool.QueueUserWorkItem(delegate
             {
                 try
@@ -139,8 +142,8 @@ namespace ELUSBRTEmailPlugin
                     using (MailMessage message = new MailMessage(strRecipient, strRecipient, subject, body ?? ""))
                     using (SmtpClient client = new SmtpClient(strServer, nPort))
                     {
-                        if (attachment != null)
-                            message.Attachments.Add(new Attachment(attachment));
+                        if (content != null)
+                            message.Attachments.Add(new Attachment(new MemoryStream(content), Path.GetFileName(attachment), "text/plain"));
                         client.Send(message);
                     }
                 }

@@ -1645,11 +1645,12 @@ namespace ELUSBRT
                 {
                     if (bMailSendEnabled)
                     {
-                        // When the daily log reaches the same limit,
-                        // StartNewSessionForDailyActivityLog recreates today's file with
-                        // FileMode.Create, which discards its earlier rows.
+                        // When the daily log reaches the same limit, today's file is sent, and
+                        // StartNewSessionForDailyActivityLog then recreates it with
+                        // FileMode.Create for the rest of the day.
                         if (m_iSerialNoDailyActivityLog == m_iFileLimit) 
                         {
+                            DailyActivityLogMailSend(false);
                             StartNewSessionForDailyActivityLog();
                         }
                     }
