@@ -1552,8 +1552,9 @@ namespace ELUSBRT
                             AppendMetaDataSection(false);
 
                             // The opening row at 00:00:00 carries the previous reading into the
-                            // new day, unless this reading is itself stamped exactly at midnight.
-                            if (m_dtDataTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")) != System.DateTime.Today.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")))
+                            // new day, unless this reading is itself stamped exactly at midnight
+                            // or there is no previous reading yet.
+                            if (m_dbPreviousTemperature != -300 && m_dtDataTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")) != System.DateTime.Today.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")))
                             {
                                 m_sWriterDailyActivityLog.WriteLine(
                                     ++m_iSerialNoDailyActivityLog + ","
@@ -2120,8 +2121,9 @@ namespace ELUSBRT
                         DateTime curr = System.DateTime.Today;
                         DateTime prev = curr.Subtract(new TimeSpan(0, 0, 1)); //just Prev saved timestamp - 00.00.01
                         // Adds a closing row at 23:59:59 unless the last write already carries
-                        // that stamp. Its serial follows m_nSerialNo.
-                        if (m_dtPreviousWriteTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")) != prev.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")))
+                        // that stamp or there is no previous reading yet. Its serial follows
+                        // m_nSerialNo.
+                        if (m_dbPreviousTemperature != -300 && m_dtPreviousWriteTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")) != prev.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")))
                         {
                             FileStream fileStreamCsv = new FileStream(strAutologFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                             StreamWriter writerCSV = new StreamWriter(fileStreamCsv);
