@@ -4,7 +4,6 @@ namespace ELUSBRT
     using System.Collections;
     using System.Threading;
     using System.Windows.Forms;
-    using System.Reflection;
     using System.IO;
 
     internal static class Program
@@ -48,11 +47,7 @@ namespace ELUSBRT
             // Waits only 1 ms. Any other instance holding the mutex makes this false.
             if (singleInstance.WaitOne(1, true))
             {
-                // The form type must have a parameterless constructor, or ci is null here.
-                ConstructorInfo ci = typeof(ELUSBRT)
-                                     .GetConstructor(Type.EmptyTypes);
-                Form ELUSBRTForm = (Form)ci.Invoke(null);
-                Application.Run(ELUSBRTForm);
+                Application.Run(new ELUSBRT());
             }
             else
             {
