@@ -125,21 +125,21 @@ namespace ELUSBRT
                 preSerialNo = 0;
                 #endregion
 
-                #region Washer
+                #region Data folder
 
-                string strWasherFolderPath = 
+                string strFolderPath = 
                     Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
                    
-                strWasherFolderPath += "\\EL-USB-RT";
+                strFolderPath += "\\EL-USB-RT";
                 check_count = 0;
 
-                if (!Directory.Exists(strWasherFolderPath))
+                if (!Directory.Exists(strFolderPath))
                 {
-                    Directory.CreateDirectory(strWasherFolderPath);
+                    Directory.CreateDirectory(strFolderPath);
                 }
 
                 // FileMode.Create empties the debug file at each start.
-                fStream = new FileStream(strWasherFolderPath+"\\CheckFileELUSBRT.txt",FileMode.Create, FileAccess.ReadWrite);
+                fStream = new FileStream(strFolderPath+"\\CheckFileELUSBRT.txt",FileMode.Create, FileAccess.ReadWrite);
                 sWriter = new StreamWriter(fStream);
 
                 #endregion
@@ -147,14 +147,14 @@ namespace ELUSBRT
                 #region Delete Log Files and DailyActivityLogFile files
                 // The error log and daily activity logs from a previous run are removed at start.
                 string strFilePath = 
-                    strWasherFolderPath + "\\Error.log";
+                    strFolderPath + "\\Error.log";
                 if (File.Exists(strFilePath))
                 {
                     File.Delete(strFilePath);
                 }
 
-                DirectoryInfo strDirPath = new DirectoryInfo(strWasherFolderPath);
-                foreach (FileInfo d in strDirPath.GetFiles("EL-USB-RTDailyActivityLogFile*.*"))
+                DirectoryInfo dir = new DirectoryInfo(strFolderPath);
+                foreach (FileInfo d in dir.GetFiles("EL-USB-RTDailyActivityLogFile*.*"))
                 {
                     d.Delete(); //Delete all files which prefix with "EL-USB-RTDailyActivityLogFile"
                 }
@@ -1797,17 +1797,17 @@ namespace ELUSBRT
             // Statistics are read before the file is opened for writing. This call is outside the
             // try, so a file with no data rows throws to the caller.
             string[] strInfo = CalculateMinMaxValue(fileName);
-            FileStream s1 = null;
+            FileStream fileStream = null;
 
             try
             {
-                s1 = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.ReadWrite);
-                StreamWriter w = new StreamWriter(s1);
+                fileStream = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.ReadWrite);
+                StreamWriter w = new StreamWriter(fileStream);
                 w.AutoFlush = true;
                 w.Flush();
                 // The header is written over the start of the file in place. The file is not
                 // truncated, so the data after the header stays.
-                s1.Seek(0, SeekOrigin.Begin);
+                fileStream.Seek(0, SeekOrigin.Begin);
                 w.WriteLine("[MetaData]");
                 w.WriteLine("Started = " + strInfo[0]);
                 // Duration is left-padded to three hour digits: "5:12:03" becomes "005:12:03", and
@@ -1842,10 +1842,10 @@ namespace ELUSBRT
             }
             finally
             {
-                if (s1 != null)
+                if (fileStream != null)
                 {
-                    s1.Close();
-                    s1.Dispose();
+                    fileStream.Close();
+                    fileStream.Dispose();
                 }
             }
         }
@@ -2076,7 +2076,7 @@ namespace ELUSBRT
             return retValue;
         }
 
-        private void DailyActivityLogMailSend(bool flag)
+        private void DailyActivityLogMailSend(bool bPreviousDay)
         {
             string strAutoLogfilePath = 
                 Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) 
@@ -2089,7 +2089,7 @@ namespace ELUSBRT
             {
                 ELUSBRTDailyActivityMailNotification elusbrtDailyActivityNotification;
                 // true sends yesterday's log at a day change; false sends today's.
-                if (flag)
+                if (bPreviousDay)
                 {
                     strAutologFileName = 
                         strAutoLogfilePath + 
@@ -2258,12 +2258,12 @@ namespace ELUSBRT
         /// true writes to the session file, false to the daily log. WriteMetaDataInFile later
         /// replaces the placeholders. Readers count on exactly 12 lines before the first data row.
         /// </summary>
-        private void AppendMetaDataSection(bool flag)
+        private void AppendMetaDataSection(bool bSessionFile)
         {
             string[] strInfo = { "[MetaData]", "Started = xx/xx/xxxx xx:xx:xx", "Duration = xxx:xx:xx", "Maximum Temperature = xxx.x", "Minimum Temperature = xxx.x", "Average Temperature = xxx.xx", "Maximum Humidity = xx", "Minimum Humidity = xx", "Average Humidity = xx.x", "[/End MetaData]" };
             string strColoumnNames = GetStringColumnName();
 
-            if (flag)
+            if (bSessionFile)
             {
                 fileCurrentData.WriteLine(strInfo[0]);
                 fileCurrentData.WriteLine(strInfo[1]);
