@@ -69,7 +69,7 @@ namespace ELUSBRT
         StreamWriter sWriter;
         int check_count;
 
-        public double dbDewPoint = 0.0f;
+        public double dbDewPoint = 0.0;
 
         ELUSBRTPluginManager.ELUSBNotificationEventArgs elusbrtNotification = null;
 
@@ -163,9 +163,9 @@ namespace ELUSBRT
                 #region Set handlers
                 USBComponent.OnELUSBRTDeviceConnected += new EventHandler(OnDeviceConnected);
                 USBComponent.OnELUSBRTDeviceDisconnected += new EventHandler(OnDeviceDisconnected);
-                (objGraphPage).Owner = this;
-                (objGraphPage).Show();
-                (objGraphPage).Hide();
+                objGraphPage.Owner = this;
+                objGraphPage.Show();
+                objGraphPage.Hide();
                 this.FormClosing += new FormClosingEventHandler(OnFormClosingEvent);
                 #endregion
             }
@@ -381,7 +381,7 @@ namespace ELUSBRT
                     else
                     {
                         // °F = 9T/5 + 32, so 25.0 °C shows as 77.0 °F.
-                        double dbTempF = Math.Round(((((9.0 * m_dbTemperature) / 5.0) + 32)), 1);
+                        double dbTempF = Math.Round(9.0 * m_dbTemperature / 5.0 + 32, 1);
 
                         str += dbTempF.ToString();
                         str += " °F \n";
@@ -399,7 +399,7 @@ namespace ELUSBRT
                     }
                     else
                     {
-                        double dbDewF = Math.Round(((((9.0 * dbDewPoint) / 5.0) + 32)), 1);
+                        double dbDewF = Math.Round(9.0 * dbDewPoint / 5.0 + 32, 1);
                         str += dbDewF.ToString();
                         str += " °F";
                     }
@@ -921,7 +921,7 @@ namespace ELUSBRT
                     // CheckFileELUSBRT.txt under its own counter.
                     if (Program.arrListCommandArg.Contains("Debug") && m_dbTemperature != -300 && m_byteHumidity != 200)
                     {
-                        sWriter.WriteLine(((++check_count) + "," + m_dtDataTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")) + "," + m_dbTemperature.ToString("00.0", CultureInfo.GetCultureInfo("en-us")) + "," + m_byteHumidity.ToString(CultureInfo.GetCultureInfo("en-us"))));
+                        sWriter.WriteLine(++check_count + "," + m_dtDataTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")) + "," + m_dbTemperature.ToString("00.0", CultureInfo.GetCultureInfo("en-us")) + "," + m_byteHumidity.ToString(CultureInfo.GetCultureInfo("en-us")));
                         sWriter.Flush();
                     }
 
@@ -1192,9 +1192,8 @@ namespace ELUSBRT
                     m_nSerialNo = 0;
                 }
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                string strMsg = exc.Message;
             }
         }
 
@@ -1384,7 +1383,7 @@ namespace ELUSBRT
                 // change m_nSerialNo do so on top of this step.
                 m_nSerialNo++;
 
-                str = (m_nSerialNo).ToString(CultureInfo.GetCultureInfo("en-us")) + ",";
+                str = m_nSerialNo.ToString(CultureInfo.GetCultureInfo("en-us")) + ",";
                 str += m_dtDataTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")) + ",";
                 str += m_dbTemperature.ToString("00.0", CultureInfo.GetCultureInfo("en-us")) + ",";
 
@@ -1877,7 +1876,6 @@ namespace ELUSBRT
                     {
                         if (objGraphPage.IsCelcius == false)
                         {
-                            metaDataSplitted = new string[2];
                             metaDataSplitted = tr.ReadLine().Split('=');
                             temp = 1.8 * Convert.ToDouble(metaDataSplitted[1], CultureInfo.GetCultureInfo("en-us")) + 32;
                             metaData += metaDataSplitted[0] + "= " + temp.ToString("00.0") + "°F" + "\n";
@@ -1916,7 +1914,7 @@ namespace ELUSBRT
             bool stopAddition = false;
             System.IO.TextReader tr = new StreamReader(filename);
             string line;
-            string[] fields = new string[11];
+            string[] fields;
             int i = 0;
             System.Data.DataRow newFileRow;
             dateTimeCol = new System.Data.DataColumn("DateTime", typeof(System.DateTime));
@@ -1960,7 +1958,7 @@ namespace ELUSBRT
                         if (fields.Length == 11)
                         {
                             /* If empty line, setting stopAdditon=true to stop reading line further */
-                            if (fields[1].ToString() != string.Empty)
+                            if (fields[1] != string.Empty)
                             {
                                 newFileRow[0] = System.DateTime.ParseExact(fields[1], "MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us"));
                             }
@@ -1969,9 +1967,9 @@ namespace ELUSBRT
                                 stopAddition = true;
                             }
 
-                            if (fields[2].ToString() != string.Empty)
+                            if (fields[2] != string.Empty)
                             {
-                                if (float.TryParse(fields[2].ToString(), NumberStyles.Any, CultureInfo.GetCultureInfo("en-us"), out rowValue))
+                                if (float.TryParse(fields[2], NumberStyles.Any, CultureInfo.GetCultureInfo("en-us"), out rowValue))
                                 {
                                     newFileRow[1] = rowValue;
                                 }
@@ -1985,9 +1983,9 @@ namespace ELUSBRT
                                 stopAddition = true;
                             }
 
-                            if (fields[5].ToString() != string.Empty)
+                            if (fields[5] != string.Empty)
                             {
-                                if (float.TryParse(fields[5].ToString(), NumberStyles.Any, CultureInfo.GetCultureInfo("en-us"), out rowValue))
+                                if (float.TryParse(fields[5], NumberStyles.Any, CultureInfo.GetCultureInfo("en-us"), out rowValue))
                                 {
                                     newFileRow[2] = rowValue;
                                 }
@@ -2047,8 +2045,7 @@ namespace ELUSBRT
             double humidityTotal = 0.0;
             double temperatureTotal = 0.0;
 
-            i = 0;
-            for (; i < viewFileDateTime.Count; ++i)
+            for (i = 0; i < viewFileDateTime.Count; ++i)
             {
                 temperatureTotal += Convert.ToDouble(viewFileDateTime[i]["Temperature"].ToString());
                 humidityTotal += Convert.ToDouble(viewFileDateTime[i]["Humidity"].ToString());
@@ -2064,7 +2061,7 @@ namespace ELUSBRT
 
             string[] retValue = new string[]{
             firstRowStartedDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-us")), 
-            durationSTR.ToString(CultureInfo.GetCultureInfo("en-us")),   
+            durationSTR,   
             maxTemp.ToString("00.0", CultureInfo.GetCultureInfo("en-us")), //MaxTemp
             minTemp.ToString("00.0", CultureInfo.GetCultureInfo("en-us")), 
             avgTemp.ToString("00.00", CultureInfo.GetCultureInfo("en-us")),
@@ -2127,8 +2124,6 @@ namespace ELUSBRT
                         {
                             FileStream fileStreamCsv = new FileStream(strAutologFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                             StreamWriter writerCSV = new StreamWriter(fileStreamCsv);
-
-                            writerCSV = new StreamWriter(fileStreamCsv);
                             // Appends after the copied rows.
                             fileStreamCsv.Seek(0, SeekOrigin.End);
                             writerCSV.WriteLine(
