@@ -47,7 +47,7 @@ namespace TrayTests
             ManualResetEvent ready = new ManualResetEvent(false);
             m_thread = new Thread(delegate ()
             {
-                Tray = (TrayForm)typeof(TrayForm).GetConstructor(Type.EmptyTypes).Invoke(null);
+                Tray = new TrayForm();
                 Tray.Load += delegate { ready.Set(); };
                 Application.Run(Tray);
             });
