@@ -68,14 +68,12 @@ namespace EL_USB_RT_USBLib
         }
 
         /// <summary>
-        /// Waits one sample period, then returns the current reading, or -300 and 200 when there
-        /// is none.
+        /// Waits one sample period, then returns the current reading. With no reading (reading
+        /// stopped, no file, a line that does not parse) both values are left as they are.
         /// </summary>
         public void GetDataFromDevice(ref double temperature, ref byte humidity)
         {
             Thread.Sleep(250);
-            temperature = -300;
-            humidity = 200;
             try
             {
                 if (!m_bReading)

@@ -152,7 +152,10 @@ namespace TrayTests
                 app.PlugAndLog("21.5,45");
                 app.Unplug();
                 app.AnswerSavePrompt("No");
-                Assert.Equal(2, ProgramHarness.DataRows(ProgramHarness.SessionFile).Length);
+                string[] rows = ProgramHarness.DataRows(ProgramHarness.SessionFile);
+                Assert.Equal(2, rows.Length);
+                Assert.Equal("21.5", rows[1].Split(',')[2]);
+                Assert.Equal("45", rows[1].Split(',')[5]);
                 Assert.False(app.Ui(() => ((ToolStripMenuItem)app.Get("saveDataItem")).Enabled));
 
                 app.Plug("21.5,45");
